@@ -91,6 +91,12 @@ namespace CommonFunc
                     }
                     else
                     {
+                        // Without a header row the columns are unnamed, one for each cell of the
+                        // first row.
+                        for (int i = 0; i < cellCount; ++i)
+                        {
+                            data.Columns.Add(new DataColumn());
+                        }
                         FirstRowNum = sheet.FirstRowNum;
                     }
 

@@ -37,10 +37,17 @@ namespace CommonFunc.Tests
             server.Start();
             Thread serving = new Thread(() =>
             {
-                HttpListenerContext context = server.GetContext();
-                byte[] body = System.Text.Encoding.UTF8.GetBytes("served " + context.Request.Url.AbsolutePath);
-                context.Response.OutputStream.Write(body, 0, body.Length);
-                context.Response.Close();
+                try
+                {
+                    HttpListenerContext context = server.GetContext();
+                    byte[] body = System.Text.Encoding.UTF8.GetBytes("served " + context.Request.Url.AbsolutePath);
+                    context.Response.OutputStream.Write(body, 0, body.Length);
+                    context.Response.Close();
+                }
+                catch (Exception)
+                {
+                    // the listener was closed with no request
+                }
             });
             serving.Start();
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");

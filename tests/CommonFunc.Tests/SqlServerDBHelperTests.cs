@@ -47,8 +47,9 @@ namespace CommonFunc.Tests
         {
             SqlServerDBHelper db = new SqlServerDBHelper(SqlDataObject.GetSqlConnectionString);
             db.executeUpdate("create table " + table + " (id integer primary key, name text, qty real)");
-            db.executeUpdate("insert into " + table + " values (1, 'a', 1.5)");
-            db.executeUpdate("insert into " + table + " values (2, 'b', null)");
+            string insert = "insert into " + table + " values (@id, @name, @qty)";
+            db.executeUpdate(insert, new SqlParameter("@id", 1), new SqlParameter("@name", "a"), new SqlParameter("@qty", 1.5));
+            db.executeUpdate(insert, new SqlParameter("@id", 2), new SqlParameter("@name", "b"), new SqlParameter("@qty", DBNull.Value));
             return db;
         }
 
@@ -92,7 +93,7 @@ namespace CommonFunc.Tests
 
             Assert.Equal(2, db.executeUpdate("update update_items set qty = 3"));
             Assert.Equal(1, db.executeUpdate("update update_items set name = @name where id = @id", new SqlParameter("@name", "z"), new SqlParameter("@id", 2)));
-            Assert.Equal("z", db.getScalar("select name from update_items where id = 2"));
+            Assert.Equal("z", db.getScalar("select name from update_items where id = @id", new SqlParameter("@id", 2)));
             Assert.Equal(0, db.executeUpdate("update missing_table set qty = 1"));
             db.close();
         }

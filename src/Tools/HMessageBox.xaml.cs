@@ -39,27 +39,12 @@ namespace CommonFunc.Tools
             btnNo.Visibility = NoButtonVisibility;
         }
 
-        private void btnOk_Click(object sender, RoutedEventArgs e)
+        /// <summary>
+        /// 按钮的Tag是它给出的结果
+        /// </summary>
+        private void Button_Click(object sender, RoutedEventArgs e)
         {
-            Result = CustomMessageBoxResult.OK;
-            Close();
-        }
-
-        private void btnCancel_Click(object sender, RoutedEventArgs e)
-        {
-            Result = CustomMessageBoxResult.Cancel;
-            Close();
-        }
-
-        private void btnYes_Click(object sender, RoutedEventArgs e)
-        {
-            Result = CustomMessageBoxResult.Yes;
-            Close();
-        }
-
-        private void btnNo_Click(object sender, RoutedEventArgs e)
-        {
-            Result = CustomMessageBoxResult.No;
+            Result = (CustomMessageBoxResult)Enum.Parse(typeof(CustomMessageBoxResult), (string)((FrameworkElement)sender).Tag);
             Close();
         }
     }

@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -243,17 +244,16 @@ namespace SqlServerStandIn
             // then the parameters' values, which SQLite binds by name.
             if ((procedure == "#10" || procedure.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase)) && parameters.Count > 0)
             {
-                Execute(Convert.ToString(parameters[0].Value), parameters.GetRange(Math.Min(2, parameters.Count), Math.Max(0, parameters.Count - 2)), w, DoneInProc);
+                Execute(Convert.ToString(parameters[0].Value), parameters.Skip(2).ToList(), w, DoneInProc);
             }
             else
             {
                 w.Error("Could not find stored procedure '" + procedure + "'.");
                 w.Done(DoneInProc, DoneMore | DoneError, 0, 0);
             }
-            TdsWriter status = new TdsWriter();
-            status.Int(0);
+            // RETURNSTATUS 0
             w.Byte(0x79);
-            w.Bytes(status.ToArray());
+            w.Int(0);
             w.Done(DoneProc, 0, 0, 0);
         }
 

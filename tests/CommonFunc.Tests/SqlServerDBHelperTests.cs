@@ -53,6 +53,16 @@ namespace CommonFunc.Tests
             return db;
         }
 
+        /// <summary>
+        /// The shipped settings with a port on which nothing listens.
+        /// </summary>
+        private static string NowhereConnectionString()
+        {
+            SqlConnectionStringBuilder nowhere = new SqlConnectionStringBuilder(SqlDataObject.GetSqlConnectionString);
+            nowhere.DataSource = "127.0.0.1,1";
+            return nowhere.ConnectionString;
+        }
+
         [Fact]
         public void ConnectOpensChecksAndClosesTheConnection()
         {
@@ -66,9 +76,7 @@ namespace CommonFunc.Tests
             Assert.Equal(ConnectionState.Open, db.connectionState);
             db.close();
 
-            SqlConnectionStringBuilder nowhere = new SqlConnectionStringBuilder(SqlDataObject.GetSqlConnectionString);
-            nowhere.DataSource = "127.0.0.1,1";
-            Assert.False(new SqlServerDBHelper(nowhere.ConnectionString).connect());
+            Assert.False(new SqlServerDBHelper(NowhereConnectionString()).connect());
         }
 
         [Fact]
@@ -140,9 +148,7 @@ namespace CommonFunc.Tests
             Assert.Null(db.getScalar("select name from scalar_items where id = 9"));
             db.close();
 
-            SqlConnectionStringBuilder nowhere = new SqlConnectionStringBuilder(SqlDataObject.GetSqlConnectionString);
-            nowhere.DataSource = "127.0.0.1,1";
-            Assert.Null(new SqlServerDBHelper(nowhere.ConnectionString).getScalar("select 1"));
+            Assert.Null(new SqlServerDBHelper(NowhereConnectionString()).getScalar("select 1"));
         }
     }
 }

@@ -207,6 +207,7 @@ namespace CommonFunc
                 {
                     string connName = myRegKey.GetValue("PnpInstanceID", "").ToString();
                     int mediaSubType = Convert.ToInt32(myRegKey.GetValue("MediaSubType", 0));
+                    myRegKey.Close();
                     // Only physical PCI adapters that are up qualify, which rules out virtual, USB
                     // and loopback interfaces.
                     if (connName.Length > 3 && connName.Substring(0, 3) == "PCI" && ni.OperationalStatus == OperationalStatus.Up)
@@ -510,26 +511,28 @@ namespace CommonFunc
                 new XmlSerializer(typeof(ConnectionConfig));
                 // The path is relative to the process working directory, not the application base
                 // directory.
-                FileStream fs =
+                using (FileStream fs =
                 new FileStream(subName + "\\ConnectionConfig.Config",
                 System.IO.FileMode.Open,
                 System.IO.FileAccess.Read,
-                FileShare.Read);
-                conn = (ConnectionConfig)formatter.Deserialize(fs);
-                fs.Close();
+                FileShare.Read))
+                {
+                    conn = (ConnectionConfig)formatter.Deserialize(fs);
+                }
             }
             catch (Exception)
             {
                 // The retry repeats the same read once; a second failure is thrown to the caller.
                 XmlSerializer formatter =
                new XmlSerializer(typeof(ConnectionConfig));
-                FileStream fs =
+                using (FileStream fs =
                new FileStream(subName + "\\ConnectionConfig.Config",
                System.IO.FileMode.Open,
                System.IO.FileAccess.Read,
-               FileShare.Read);
-                conn = (ConnectionConfig)formatter.Deserialize(fs);
-                fs.Close();
+               FileShare.Read))
+                {
+                    conn = (ConnectionConfig)formatter.Deserialize(fs);
+                }
             }
             return conn;
         }
@@ -551,13 +554,14 @@ namespace CommonFunc
                 try
                 {
                     string path = context.Server.MapPath(relativePath + "/ConnectionConfig.Config");
-                    FileStream fs =
+                    using (FileStream fs =
                     new FileStream(path,
                     System.IO.FileMode.Open,
                     System.IO.FileAccess.Read,
-                    FileShare.Read);
-                    s = (ConnectionConfig)formatter.Deserialize(fs);
-                    fs.Close();
+                    FileShare.Read))
+                    {
+                        s = (ConnectionConfig)formatter.Deserialize(fs);
+                    }
 
                     // The cache entry depends on the file, so editing ConnectionConfig.Config
                     // evicts it and the next call rereads the file.
@@ -606,13 +610,15 @@ namespace CommonFunc
                     path = path + "ConnectionConfig.Config";
                     i++;
                 }
-                FileStream fs =
+                ConnectionConfig s;
+                using (FileStream fs =
                     new FileStream(path,
                     System.IO.FileMode.Open,
                     System.IO.FileAccess.Read,
-                    FileShare.Read);
-                ConnectionConfig s = (ConnectionConfig)formatter.Deserialize(fs);
-                fs.Close();
+                    FileShare.Read))
+                {
+                    s = (ConnectionConfig)formatter.Deserialize(fs);
+                }
                 // Overwrites the cache entry that GetSettings reads, under the same key and file
                 // dependency.
                 context.Cache.Insert("ConnectionConfig", s, new System.Web.Caching.CacheDependency(path));

@@ -16,7 +16,8 @@ namespace CommonFunc
 {
     /// <summary>
     /// Reads or writes one spreadsheet file named at construction. The stream opened by either
-    /// method stays in the fs field until Dispose closes it, so use each instance in a using block.
+    /// method stays in the fs field until the next call or Dispose closes it, so use each instance
+    /// in a using block.
     /// </summary>
     public class ExcelHelper : IDisposable
     {
@@ -43,6 +44,8 @@ namespace CommonFunc
 
             try
             {
+                if (fs != null)
+                    fs.Close();
                 fs = new FileStream(fileName, FileMode.Open, FileAccess.Read);
                 // WorkbookFactory detects the format from the file content, so both .xls and .xlsx
                 // are read without checking the extension.
@@ -61,7 +64,7 @@ namespace CommonFunc
                 }
                 if (sheet != null)
                 {
-                    IRow firstRow = sheet.GetRow(0);
+                    IRow firstRow = sheet.GetRow(sheet.FirstRowNum);
                     // LastCellNum is one past the last cell index, so it works as an exclusive
                     // bound: cells in columns 0 to 4 give 5. The first row's width bounds every
                     // data row, so cells further right are not read.
@@ -69,7 +72,7 @@ namespace CommonFunc
 
                     if (isFirstRowColumn)
                     {
-                        for (int i = firstRow.FirstCellNum; i < cellCount; ++i)
+                        for (int i = 0; i < cellCount; ++i)
                         {
                             ICell cell = firstRow.GetCell(i);
                             if (cell != null)
@@ -84,6 +87,11 @@ namespace CommonFunc
                                     DataColumn column = new DataColumn(cellValue);
                                     data.Columns.Add(column);
                                 }
+                            }
+                            else
+                            {
+                                // A header cell that is missing still takes an unnamed column.
+                                data.Columns.Add(new DataColumn());
                             }
                         }
                         // With a header row, data starts on the row after it.
@@ -108,8 +116,9 @@ namespace CommonFunc
                         if (row == null) continue; //没有数据的行默认是null
                         DataRow dataRow = data.NewRow();
                         // A value is placed by its sheet column index j, so it lands under the
-                        // header taken from the same column.
-                        for (int j = row.FirstCellNum; j < cellCount; ++j)
+                        // header taken from the same column. A row without cells has FirstCellNum
+                        // -1, so j starts at 0 at least.
+                        for (int j = Math.Max(0, (int)row.FirstCellNum); j < cellCount; ++j)
                         {
                             if (row.GetCell(j) != null) //同理，没有数据的单元格都默认是null
                                 dataRow[j] = row.GetCell(j).ToString();
@@ -142,7 +151,10 @@ namespace CommonFunc
             int count = 0;
             ISheet sheet = null;
 
-            fs = new FileStream(fileName, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+            if (fs != null)
+                fs.Close();
+            // Create empties an existing file, so no bytes of an older, longer workbook remain.
+            fs = new FileStream(fileName, FileMode.Create, FileAccess.ReadWrite);
             // .xlsx is tested first because ".xls" is also found inside ".xlsx".
             if (fileName.IndexOf(".xlsx") > 0) // 2007版本
                 workbook = new XSSFWorkbook();

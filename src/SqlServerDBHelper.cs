@@ -273,10 +273,10 @@ namespace CommonFunc
                 tx.Commit();
                 ret = true;
             }
-            catch (SqlException ex)
+            catch (Exception ex)
             {
-                // A failing statement undoes all earlier ones in the list. The logged sql is the
-                // statement that failed.
+                // A failing statement, or a null entry, undoes all earlier ones in the list. The
+                // logged sql is the last statement reached.
                 tx.Rollback();
                 log.WarnFormat("执行事务过程中出现异常：{0},{1}", ex.Message, sql);
             }

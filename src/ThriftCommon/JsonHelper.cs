@@ -125,8 +125,8 @@ namespace ThriftCommon
             {
                 JavaScriptSerializer ser = new JavaScriptSerializer();
                 ser.MaxJsonLength = int.MaxValue;
-                // Input must be a JSON array of objects; any other shape, or a parse error, falls
-                // into the empty catch and yields an empty table.
+                // Input must be a JSON array of objects; any other shape, or a parse error, is
+                // thrown to the caller.
                 ArrayList dic = ser.Deserialize<ArrayList>(json);
                 if (dic.Count > 0)
                 {
@@ -138,22 +138,27 @@ namespace ThriftCommon
                         {
                             if (!dt.Columns.Contains(key))
                             {
-                                // Column type comes from the first row holding that key; a null
-                                // value there throws on GetType and the silent catch returns the
-                                // rows built so far.
-                                dt.Columns.Add(key, drow[key].GetType());
+                                // Column type comes from the first row holding that key, and is
+                                // object when the value there is null. A later value that does
+                                // not convert to that type throws to the caller.
+                                dt.Columns.Add(key, drow[key] == null ? typeof(object) : drow[key].GetType());
                             }
                         }
                         DataRow dr = dt.NewRow();
                         foreach (string key in drow.Keys)
                         {
-                            dr[key] = drow[key];
+                            // A null value is stored as DBNull, as DataRow requires.
+                            dr[key] = drow[key] ?? DBNull.Value;
                         }
                         dt.Rows.Add(dr);
                     }
                 }
             }
-            catch { }
+            catch
+            {
+                // A failure is not returned as an empty or partial table.
+                throw;
+            }
             return dt;
         }
       

@@ -2,6 +2,8 @@ using System;
 using System.Data;
 using System.IO;
 using CommonFunc;
+using NPOI.SS.UserModel;
+using NPOI.XSSF.UserModel;
 using Xunit;
 
 namespace CommonFunc.Tests
@@ -51,6 +53,76 @@ namespace CommonFunc.Tests
                     Assert.Equal(2, read.Rows.Count);
                     Assert.Equal("A1", read.Rows[0][0]);
                     Assert.Equal("3", read.Rows[0][1]);
+                }
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void HeaderBelowBlankRowAndWithGapsKeepsValuesUnderTheirHeaders()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xlsx");
+            try
+            {
+                // Row 0 is blank, row 2 holds no cells; the header starts in column B and column C
+                // has no header cell.
+                IWorkbook workbook = new XSSFWorkbook();
+                ISheet sheet = workbook.CreateSheet("Items");
+                IRow header = sheet.CreateRow(1);
+                header.CreateCell(1).SetCellValue("Code");
+                header.CreateCell(3).SetCellValue("Qty");
+                sheet.CreateRow(2);
+                IRow values = sheet.CreateRow(3);
+                values.CreateCell(1).SetCellValue("A1");
+                values.CreateCell(2).SetCellValue("note");
+                values.CreateCell(3).SetCellValue("3");
+                using (FileStream file = File.Create(path))
+                {
+                    workbook.Write(file);
+                }
+
+                using (ExcelHelper excel = new ExcelHelper(path))
+                {
+                    DataTable read = excel.ExcelToDataTable("Items", true);
+                    Assert.Equal(2, read.Rows.Count);
+                    Assert.Equal("A1", read.Rows[1]["Code"]);
+                    Assert.Equal("3", read.Rows[1]["Qty"]);
+                }
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void WritingOverALargerFileLeavesOnlyTheNewWorkbook()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xlsx");
+            try
+            {
+                DataTable many = Items();
+                for (int i = 0; i < 200; ++i)
+                {
+                    many.Rows.Add("R" + i, i);
+                }
+                using (ExcelHelper excel = new ExcelHelper(path))
+                {
+                    excel.DataTableToExcel(many, "Items", true);
+                }
+                long before = new FileInfo(path).Length;
+                using (ExcelHelper excel = new ExcelHelper(path))
+                {
+                    excel.DataTableToExcel(Items(), "Items", true);
+                }
+
+                Assert.True(new FileInfo(path).Length < before);
+                using (ExcelHelper excel = new ExcelHelper(path))
+                {
+                    Assert.Equal(2, excel.ExcelToDataTable("Items", true).Rows.Count);
                 }
             }
             finally

@@ -45,7 +45,11 @@ namespace CommonFunc.Tests
             Assert.Equal(5, dt.Rows[1]["Qty"]);
             Assert.Equal("[{\"Code\":\"A1\",\"Qty\":\"3\"},{\"Code\":\"B2\",\"Qty\":\"5\"}]", JsonHelper.DataTableToJson(dt));
             Assert.Equal("\"\"", JsonHelper.DataTableToJson(new DataTable()));
-            Assert.Equal(0, JsonHelper.ToDataTable("not json").Rows.Count);
+            DataTable withNulls = JsonHelper.ToDataTable("[{\"Code\":null,\"Qty\":3},{\"Code\":\"B2\",\"Qty\":null}]");
+            Assert.Equal(new object[] { DBNull.Value, "B2" }, new[] { withNulls.Rows[0]["Code"], withNulls.Rows[1]["Code"] });
+            Assert.Equal(DBNull.Value, withNulls.Rows[1]["Qty"]);
+            Assert.Throws<ArgumentException>(() => JsonHelper.ToDataTable("not json"));
+            Assert.Throws<ArgumentException>(() => JsonHelper.ToDataTable("[{\"Qty\":3},{\"Qty\":\"many\"}]"));
         }
 
         [Fact]

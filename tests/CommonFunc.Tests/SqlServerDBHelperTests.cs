@@ -133,6 +133,8 @@ namespace CommonFunc.Tests
 
             Assert.True(db.executeBatchSql(new List<string> { "insert into batch_items values (3, 'c', 1)", " ", "delete from batch_items where id = 1" }));
             Assert.False(db.executeBatchSql(new List<string> { "insert into batch_items values (4, 'd', 1)", "insert into missing_table values (1)" }));
+            // A null entry fails the batch too, and the connection is left without a pending transaction.
+            Assert.False(db.executeBatchSql(new List<string> { "insert into batch_items values (5, 'e', 1)", null }));
 
             Assert.Equal(2L, db.getScalar("select count(*) from batch_items"));
             Assert.Equal(DBNull.Value, db.getScalar("select qty from batch_items where id = 2"));

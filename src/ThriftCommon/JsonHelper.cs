@@ -121,43 +121,35 @@ namespace ThriftCommon
         public static DataTable ToDataTable(string json)
         {
             DataTable dt = new DataTable();
-            try
+            JavaScriptSerializer ser = new JavaScriptSerializer();
+            ser.MaxJsonLength = int.MaxValue;
+            // Input must be a JSON array of objects; any other shape, or a parse error, is
+            // thrown to the caller.
+            ArrayList dic = ser.Deserialize<ArrayList>(json);
+            if (dic.Count > 0)
             {
-                JavaScriptSerializer ser = new JavaScriptSerializer();
-                ser.MaxJsonLength = int.MaxValue;
-                // Input must be a JSON array of objects; any other shape, or a parse error, is
-                // thrown to the caller.
-                ArrayList dic = ser.Deserialize<ArrayList>(json);
-                if (dic.Count > 0)
+                foreach (Dictionary<string, object> drow in dic)
                 {
-                    foreach (Dictionary<string, object> drow in dic)
+                    // Stops at the first empty object, keeping only the rows read before it.
+                    if (drow.Keys.Count() == 0) return dt;
+                    foreach (string key in drow.Keys)
                     {
-                        // Stops at the first empty object, keeping only the rows read before it.
-                        if (drow.Keys.Count() == 0) return dt;
-                        foreach (string key in drow.Keys)
+                        if (!dt.Columns.Contains(key))
                         {
-                            if (!dt.Columns.Contains(key))
-                            {
-                                // Column type comes from the first row holding that key, and is
-                                // object when the value there is null. A later value that does
-                                // not convert to that type throws to the caller.
-                                dt.Columns.Add(key, drow[key] == null ? typeof(object) : drow[key].GetType());
-                            }
+                            // Column type comes from the first row holding that key, and is
+                            // object when the value there is null. A later value that does
+                            // not convert to that type throws to the caller.
+                            dt.Columns.Add(key, drow[key] == null ? typeof(object) : drow[key].GetType());
                         }
-                        DataRow dr = dt.NewRow();
-                        foreach (string key in drow.Keys)
-                        {
-                            // A null value is stored as DBNull, as DataRow requires.
-                            dr[key] = drow[key] ?? DBNull.Value;
-                        }
-                        dt.Rows.Add(dr);
                     }
+                    DataRow dr = dt.NewRow();
+                    foreach (string key in drow.Keys)
+                    {
+                        // A null value is stored as DBNull, as DataRow requires.
+                        dr[key] = drow[key] ?? DBNull.Value;
+                    }
+                    dt.Rows.Add(dr);
                 }
-            }
-            catch
-            {
-                // A failure is not returned as an empty or partial table.
-                throw;
             }
             return dt;
         }

@@ -193,7 +193,7 @@ namespace CommonFunc
         #region 获取本机IP地址
         public static string IPAddress()
         {
-            string sMAC = "";
+            string sIP = "";
             NetworkInterface[] networks = NetworkInterface.GetAllNetworkInterfaces();
 
             foreach (NetworkInterface ni in networks)
@@ -205,12 +205,12 @@ namespace CommonFunc
 
                 if (myRegKey != null)
                 {
-                    string connName = myRegKey.GetValue("PnpInstanceID", "").ToString();
+                    string pnpInstanceId = myRegKey.GetValue("PnpInstanceID", "").ToString();
                     int mediaSubType = Convert.ToInt32(myRegKey.GetValue("MediaSubType", 0));
                     myRegKey.Close();
                     // Only physical PCI adapters that are up qualify, which rules out virtual, USB
                     // and loopback interfaces.
-                    if (connName.Length > 3 && connName.Substring(0, 3) == "PCI" && ni.OperationalStatus == OperationalStatus.Up)
+                    if (pnpInstanceId.Length > 3 && pnpInstanceId.Substring(0, 3) == "PCI" && ni.OperationalStatus == OperationalStatus.Up)
                     {
                         IPInterfaceProperties adapterProperties = ni.GetIPProperties();
                         UnicastIPAddressInformationCollection unicastIPAddressInformationCollection = adapterProperties.UnicastAddresses;
@@ -219,14 +219,14 @@ namespace CommonFunc
                             // The last IPv4 address on the first qualifying adapter wins; the loop
                             // then stops, and "" comes back when none qualify.
                             if (uai.Address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
-                                sMAC = uai.Address.ToString();
+                                sIP = uai.Address.ToString();
                         }
                         break;
                     }
                 }
             }
 
-            return sMAC;
+            return sIP;
         }
         #endregion
 
@@ -315,23 +315,23 @@ namespace CommonFunc
             string[] configLines = System.IO.File.ReadAllLines(path);
             
             //将System.ini中每行首次出现：=号及其前面的字符串trim()后存入变量ConfigKey中（将等号后面的字符串存入变量ConfigValue中）
-            foreach (var single in configLines)
+            foreach (var configLine in configLines)
             {
-                var singles = single.Split(new char[] { '=' });
+                var parts = configLine.Split(new char[] { '=' });
                 // Lines without '=' are skipped, including INI section headers such as
                 // "[Section]".
-                if (singles.Length < 2) { continue; }
+                if (parts.Length < 2) { continue; }
                 // A key with an empty or blank value is skipped altogether, so an existing entry
                 // is kept rather than cleared.
-                if (singles[0].Trim() == "" || singles[1].Trim()=="") { continue; }
+                if (parts[0].Trim() == "" || parts[1].Trim()=="") { continue; }
                 // GetValue returns "" for a missing key (logging an error), so a non-empty result
                 // means the key is a duplicate; the later line still overwrites it.
-                if (GetValue(singles[0].Trim()).ToString() != "")
+                if (GetValue(parts[0].Trim()).ToString() != "")
                 {
-                    LogHelper.instance.log.Error("在" + path + "中已经存在相同的配置项：" + singles[0].Trim());
+                    LogHelper.instance.log.Error("在" + path + "中已经存在相同的配置项：" + parts[0].Trim());
                 }
                 //去掉第一次出现等号及前面的字符串
-                SetValue(singles[0].Trim(), single.Substring(singles[0].Length + 1));
+                SetValue(parts[0].Trim(), configLine.Substring(parts[0].Length + 1));
             }          
         }
         /// <summary>

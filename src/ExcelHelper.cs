@@ -40,7 +40,7 @@ namespace CommonFunc
         {
             ISheet sheet = null;
             DataTable data = new DataTable();
-            int FirstRowNum = 0;
+            int startRow = 0;
 
             try
             {
@@ -95,7 +95,7 @@ namespace CommonFunc
                             }
                         }
                         // With a header row, data starts on the row after it.
-                        FirstRowNum = sheet.FirstRowNum + 1;
+                        startRow = sheet.FirstRowNum + 1;
                     }
                     else
                     {
@@ -105,12 +105,12 @@ namespace CommonFunc
                         {
                             data.Columns.Add(new DataColumn());
                         }
-                        FirstRowNum = sheet.FirstRowNum;
+                        startRow = sheet.FirstRowNum;
                     }
 
                     //最后一行的标号
                     int rowCount = sheet.LastRowNum;
-                    for (int i = FirstRowNum; i <= rowCount; ++i)
+                    for (int i = startRow; i <= rowCount; ++i)
                     {
                         IRow row = sheet.GetRow(i);
                         if (row == null) continue; //没有数据的行默认是null

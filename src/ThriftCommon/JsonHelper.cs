@@ -125,10 +125,10 @@ namespace ThriftCommon
             ser.MaxJsonLength = int.MaxValue;
             // Input must be a JSON array of objects; any other shape, or a parse error, is
             // thrown to the caller.
-            ArrayList dic = ser.Deserialize<ArrayList>(json);
-            if (dic.Count > 0)
+            ArrayList rows = ser.Deserialize<ArrayList>(json);
+            if (rows.Count > 0)
             {
-                foreach (Dictionary<string, object> drow in dic)
+                foreach (Dictionary<string, object> drow in rows)
                 {
                     // Stops at the first empty object, keeping only the rows read before it.
                     if (drow.Keys.Count() == 0) return dt;

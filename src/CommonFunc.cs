@@ -126,7 +126,6 @@ namespace CommonFunc
                 // IP-enabled adapter.
                 return "";
             }
-            finally { }
         }
 
 
@@ -158,7 +157,6 @@ namespace CommonFunc
             {
                 return "";
             }
-            finally { }
         }
 
         //读取xml
@@ -296,7 +294,7 @@ namespace CommonFunc
                 StringBuilder temp = new StringBuilder(500);
                 // Values longer than 499 characters are cut off by the 500-character buffer; a
                 // missing key yields "".
-                int i = GetPrivateProfileString(Section, Key, "", temp, 500, s_config);
+                GetPrivateProfileString(Section, Key, "", temp, 500, s_config);
                 return temp.ToString();
             }
             catch (Exception e)

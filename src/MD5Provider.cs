@@ -22,7 +22,6 @@ namespace CommonFunc
             byte[] bytes = Encoding.UTF8.GetBytes(message);
             byte[] bytesCode = md5.ComputeHash(bytes);
 
-            var stringBuilder = new StringBuilder(bytesCode.Length);
             // The 16-byte hash becomes 32 lowercase hex characters. BitConverter gives "AB-CD-…",
             // so the dashes are removed.
             return System.BitConverter.ToString(bytesCode).Replace("-", "").ToLower();

@@ -218,10 +218,6 @@ namespace CommonFunc
 
                     sbBuilder.DataAdapter = da;
 
-                    da.InsertCommand = da.InsertCommand;
-                    da.UpdateCommand = da.UpdateCommand;
-                    da.DeleteCommand = da.DeleteCommand;
-
                     try
                     {
                         da.Update(dt);
